@@ -24,7 +24,8 @@ public static class Engine
     static readonly List<(GameObject obj, float due)> doomed = new List<(GameObject, float)>();
 
     internal static void Add(GameObject obj) => scene.Add(obj);
-    internal static IEnumerable<GameObject> Live() => scene.Where(g => !g.dead && g.activeSelf);
+    static bool IsLive(GameObject obj) => !obj.dead && obj.activeSelf;
+    internal static IEnumerable<GameObject> Live() => scene.Where(IsLive);
 
     internal static void Call(Component component, string methodName, object value = null)
     {
@@ -34,7 +35,7 @@ public static class Engine
 
     /// <summary>Each live behaviour of the scene as it stands now, skipped once its object is gone or inactive.</summary>
     static IEnumerable<MonoBehaviour> Behaviours() =>
-        scene.ToArray().SelectMany(g => g.components.ToArray()).OfType<MonoBehaviour>().Where(b => !b.gameObject.dead && b.gameObject.activeSelf);
+        scene.ToArray().SelectMany(g => g.components.ToArray()).OfType<MonoBehaviour>().Where(b => IsLive(b.gameObject));
 
     static void Each(string methodName)
     {
