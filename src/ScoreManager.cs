@@ -44,7 +44,7 @@ public class ScoreManager : MonoBehaviour
             pc.maxHealth = 5;
             pc.health = 5;
             pc.maxBalls = 5;
-            pc.ballSpeed = 12f;
+            pc.ballSpeed = 8f;
         }
 
         // Writing PlayerMaxHP makes the next PlayerController.Start take this value instead of 5 +
