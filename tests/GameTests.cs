@@ -52,7 +52,7 @@ public class GameTests
         Object.Instantiate(Object.FindObjectOfType<RowSpawner>().enemyPrefab, new Vector3(x, y, 0), Quaternion.identity);
 
     [Fact]
-    public void Job1_MovesAtMoveSpeedNormalizedAndAimsItsUpAxisAtTheMouse()
+    public void MovesAtMoveSpeedNormalizedAndAimsItsUpAxisAtTheMouse()
     {
         Game.Command("keys 1 1");
         Run(1);
@@ -67,7 +67,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job2_FirstBallAfterRespawnDelay_HeldButtonFiresEveryFifthOfASecond()
+    public void FirstBallAfterRespawnDelay_HeldButtonFiresEveryFifthOfASecond()
     {
         Game.Command("mouse 10 -4");
         Run(45);
@@ -84,7 +84,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job3_TrajectoryBendsByReflectionAtTheFirstColliderElseEndsAtTheRay()
+    public void TrajectoryBendsByReflectionAtTheFirstColliderElseEndsAtTheRay()
     {
         Run(1);
         var line = Player.lineRenderer;
@@ -99,7 +99,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job4_BallKeepsItsSpeed_IsRefiredByThePlayer_FallsAtTheBottom_HitsAnythingElse()
+    public void BallKeepsItsSpeed_IsRefiredByThePlayer_FallsAtTheBottom_HitsAnythingElse()
     {
         var ball = FirstBall();
         var body = ball.GetComponent<Rigidbody2D>();
@@ -127,7 +127,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job5_CentredRowsEveryShrinkingInterval_EachWaveFaster()
+    public void CentredRowsEveryShrinkingInterval_EachWaveFaster()
     {
         Object.FindObjectOfType<RowSpawner>().fillChance = 1;
         float first = RunUntil(() => Tagged("Enemy").Length > 0);
@@ -142,7 +142,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job6_EnemyFalls_CostsHpAtTheBottom_DiesToABall_HurtsThePlayer()
+    public void EnemyFalls_CostsHpAtTheBottom_DiesToABall_HurtsThePlayer()
     {
         Time.time = 90;
         var falling = SpawnEnemy(2, -5.9f);
@@ -171,7 +171,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job7_OrbDriftsWithinFourUnits_IsPickedUpWithinItsRadius_AndPulses()
+    public void OrbDriftsWithinFourUnits_IsPickedUpWithinItsRadius_AndPulses()
     {
         var orbPrefab = Object.FindObjectOfType<RowSpawner>().enemyPrefab.GetComponent<Enemy>().xpOrbPrefab;
         var far = Object.Instantiate(orbPrefab, new Vector3(0, 0.5f, 0), Quaternion.identity);
@@ -193,7 +193,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job8_HudShowsScoreHpBallsAndXpEveryFrame()
+    public void HudShowsScoreHpBallsAndXpEveryFrame()
     {
         Assert.Equal("SCORE: 0  HP: 5 / 5  BALLS: 0  XP: 0 | NEXT: 100", Hud());
         FirstBall();
@@ -205,7 +205,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job9_AtZeroHpTimeStops_RestartShows_MaxHpIsSaved_NoRespawnShot()
+    public void AtZeroHpTimeStops_RestartShows_MaxHpIsSaved_NoRespawnShot()
     {
         FirstBall();
         for (int i = 0; i < 5; i++)
@@ -224,7 +224,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job10_RestartSavesProgressAndStartsANewRunWithIt()
+    public void RestartSavesProgressAndStartsANewRunWithIt()
     {
         Assert.Equal("no active object named Restart", Game.Command("click Restart"));
         Score.xp = 250;
@@ -243,7 +243,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job11_UpgradesCostXpOrMaxHpAndAreSaved()
+    public void UpgradesCostXpOrMaxHpAndAreSaved()
     {
         Score.xp = 300;
         Game.Command("click UpgradeHP");
@@ -259,7 +259,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job12_ResetOnceWipesProgressAndRemovesItself()
+    public void ResetOnceWipesProgressAndRemovesItself()
     {
         Score.xp = 300;
         Game.Command("click UpgradeHP");
